@@ -1,0 +1,30 @@
+using Clients.SailPlay.Models;
+
+namespace Clients.SailPlay.Extensions;
+
+public static class ConfigurationExtension
+{
+    /// <summary>
+    /// Заполнен ли конфигурцаионный файл
+    /// </summary>
+    /// <param name="config"></param>
+    /// <returns></returns>
+    public static bool IsValid(this SailPlayConfig config)
+    {
+        var isValidDepartmentId =
+            !string.IsNullOrWhiteSpace(config.StoreDepartmentId) &&
+            !config.StoreDepartmentId?.Equals("0") == true;
+        var isValidDepartmentKey = !string.IsNullOrWhiteSpace(config.StoreDepartmentKey) &&
+            !config.StoreDepartmentKey?.Equals("0") == true; 
+        var isValiPinCode =
+            !string.IsNullOrWhiteSpace(config.PinCode) &&
+            !config.PinCode?.Equals("0") == true;
+
+        var isValidConfig =
+            isValidDepartmentId &&
+            isValidDepartmentKey &&
+            isValiPinCode;
+
+        return isValidConfig;
+    }
+}
