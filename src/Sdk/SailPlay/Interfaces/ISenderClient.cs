@@ -1,0 +1,9 @@
+using Clients.SailPlay.ResponceContent;
+using RestSharp;
+
+namespace Clients.SailPlay.Interfaces;
+
+public interface ISenderClient
+{
+    RestResponse<SmsCodeResponceContent> SendSmsCode(string phone);
+}
