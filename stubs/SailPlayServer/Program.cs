@@ -34,6 +34,7 @@ public static class SailPlayServer
 
         var tokens = new Dictionary<string, string>();
         var users = new List<User>();
+        var lastUserId = 0;
         var purchases = new List<Purchase>();
         var categories = new Dictionary<string, BasketItem>();
         var products = new Dictionary<string, BasketItem>();
@@ -53,6 +54,19 @@ public static class SailPlayServer
             Is(q, prefix + "user_phone", u.Phone) || Is(q, prefix + "email", u.Email) ||
             Is(q, prefix + "origin_user_id", u.OriginUserId) || Is(q, prefix + "user_id", u.Id.ToString()));
 
+        // A user with the identifiers that the request gives, or null where it gives none.
+        User? NewUser(IQueryCollection q)
+        {
+            if (q["user_phone"].Count + q["email"].Count + q["origin_user_id"].Count == 0)
+            {
+                return null;
+            }
+
+            var user = new User { Id = ++lastUserId, Phone = q["user_phone"], Email = q["email"], OriginUserId = q["origin_user_id"] };
+            users.Add(user);
+            return user;
+        }
+
         static bool Is(IQueryCollection q, string name, string? value) => value != null && q[name] == value;
 
         object UserView(User u, bool history) => new
@@ -66,6 +80,8 @@ public static class SailPlayServer
             Tags = seed.Tags.Where(t => u.Tags.Contains(t.Id) && (names == null || names.Contains(t.Name)))
         };
 
+        // What the user may still get of a limited action; null where it has no limit. A buyer with no account
+        // gets no limited action.
         int? Left(MarketingAction action, User? user) =>
             action.Limit - (user?.ActionUses.GetValueOrDefault(action.Id) ?? action.Limit);
 
@@ -100,6 +116,44 @@ public static class SailPlayServer
 
         void GetForUser(string path, Func<User, IQueryCollection, IResult> handler) =>
             Get(path, q => FindUser(q) is { } user ? handler(user, q) : Error("User not found"));
+
+        object PromocodeView(Promocode p) => new { p.Number, p.Name };
+
+        // Basket categories/add, products/add and products/edit: add, or edit by the same sku. The parent
+        // (parent_sku of a category, category_sku of a product) must be a known category.
+        IResult AddToBasket(Dictionary<string, BasketItem> items, IQueryCollection q, string parentName, bool editOnly)
+        {
+            string sku = q["sku"].ToString(), name = q["name"].ToString();
+            string? parent = q[parentName];
+            if (sku == "" || name == "")
+            {
+                return Error("name and sku must be provided");
+            }
+
+            if (editOnly && !items.ContainsKey(sku))
+            {
+                return Error($"Unknown sku: {sku}");
+            }
+
+            if (parent != null && !categories.ContainsKey(parent))
+            {
+                return Error($"Unknown {parentName}: {parent}");
+            }
+
+            items[sku] = new BasketItem(sku, name, parent);
+            return Ok(new Dictionary<string, object?> { ["sku"] = sku, ["name"] = name, [parentName] = parent });
+        }
+
+        // The fields of users/add and users/update that the request gives.
+        User Update(User user, IQueryCollection q)
+        {
+            user.FirstName = q["first_name"].FirstOrDefault() ?? user.FirstName;
+            user.LastName = q["last_name"].FirstOrDefault() ?? user.LastName;
+            user.MiddleName = q["middle_name"].FirstOrDefault() ?? user.MiddleName;
+            user.BirthDate = q["birth_date"].FirstOrDefault() ?? user.BirthDate;
+            user.Sex = int.TryParse(q["sex"], out var sex) ? sex : user.Sex;
+            return user;
+        }
 
         // One request at a time; every endpoint but login wants a token that login issued for the department.
         app.Use(async (context, next) =>
@@ -157,6 +211,210 @@ public static class SailPlayServer
             return Ok(new { sms_code = code });
         });
 
+        Get("/api/v2/users/add", q =>
+        {
+            if (FindUser(q) != null)
+            {
+                return Error("User is already registered");
+            }
+
+            return NewUser(q) is { } user
+                ? Ok(UserView(Update(user, q), false))
+                : Error("user_phone, email or origin_user_id must be provided");
+        });
+
+        GetForUser("/api/v2/users/info", (user, q) => Ok(UserView(user, q["history"] == "1")));
+
+        GetForUser("/api/v2/users/update", (user, q) =>
+        {
+            user.Phone = q["new_phone"].FirstOrDefault() ?? user.Phone;
+            user.Email = q["new_email"].FirstOrDefault() ?? user.Email;
+            return Ok(UserView(Update(user, q), false));
+        });
+
+        Get("/api/v2/users/merge", q =>
+        {
+            if (FindUser(q, "from_") is not { } from || FindUser(q, "to_") is not { } to)
+            {
+                return Error("User not found");
+            }
+
+            to.Points += from.Points;
+            to.Tags.AddRange(from.Tags.Except(to.Tags));
+            foreach (var (name, value) in from.Vars)
+            {
+                to.Vars.TryAdd(name, value);
+            }
+
+            foreach (var (actionId, uses) in from.ActionUses)
+            {
+                to.ActionUses[actionId] = to.ActionUses.GetValueOrDefault(actionId) + uses;
+            }
+
+            to.History.AddRange(from.History);
+            purchases.Where(p => p.User == from).ToList().ForEach(p => p.User = to);
+            users.Remove(from);
+            return Ok(UserView(to, false));
+        });
+
+        GetForUser("/api/v2/users/tags/add", (user, q) =>
+        {
+            foreach (var name in q["tags"].ToString().Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+            {
+                var tag = seed.Tags.FirstOrDefault(t => t.Name == name && !t.IsCategory);
+                if (tag == null)
+                {
+                    tag = new Tag(seed.Tags.Max(t => t.Id) + 1, name, null, false);
+                    seed.Tags.Add(tag);
+                }
+
+                if (!user.Tags.Contains(tag.Id))
+                {
+                    user.Tags.Add(tag.Id);
+                }
+            }
+
+            return Ok(TagsView(user));
+        });
+
+        GetForUser("/api/v2/users/tags/delete", (user, q) =>
+        {
+            var names = q["tags"].ToString().Split(',', StringSplitOptions.TrimEntries);
+            user.Tags.RemoveAll(id => seed.Tags.Any(t => t.Id == id && names.Contains(t.Name)));
+            return Ok(TagsView(user));
+        });
+
+        GetForUser("/api/v2/users/tags/list", (user, q) =>
+            Ok(TagsView(user, q["tags"].FirstOrDefault() is { } names ? JsonSerializer.Deserialize<List<string>>(names) : null)));
+
+        Get("/api/v2/tags/tree/flat-categories-list", _ => Ok(new { Categories = seed.Tags.Where(t => t.IsCategory) }));
+
+        Get("/api/v2/tags/tree/flat-list", q =>
+        {
+            var perPage = int.TryParse(q["per_page"], out var size) ? size : 20;
+            var page = int.TryParse(q["page"], out var number) ? number : 1;
+            var tags = seed.Tags.Where(t => t.ParentId.ToString() == q["parent_id"]).Skip((page - 1) * perPage).Take(perPage);
+            return Ok(new { Tags = tags });
+        });
+
+        GetForUser("/api/v2/users/custom-vars/add", (user, q) =>
+        {
+            foreach (var (name, value) in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(q["vars"].ToString())!)
+            {
+                user.Vars[name] = value.ToString();
+            }
+
+            return Ok(new { user.Vars });
+        });
+
+        GetForUser("/api/v2/users/custom-vars/delete", (user, q) =>
+            Ok(new { DeletedCount = user.Vars.Remove(q["name"].ToString()) ? 1 : 0 }));
+
+        GetForUser("/api/v2/users/attributes/get-values-by-user", (user, _) =>
+            Ok(new { Attributes = user.Phone != null && seed.Attributes.TryGetValue(user.Phone, out var values) ? values : new List<JsonElement>() }));
+
+        GetForUser("/api/v2/marketing-actions/list", (user, _) =>
+            Ok(new { Actions = seed.MarketingActions.Select(a => ActionView(a, user)) }));
+
+        GetForUser("/api/v2/marketing-actions/balance", (user, _) =>
+            Ok(new { Actions = seed.MarketingActions.Where(a => a.Limit != null).Select(a => ActionView(a, user)) }));
+
+        Get("/api/v2/purchases/new", q =>
+        {
+            var orderNum = q["order_num"].ToString();
+            if (orderNum == "" || purchases.Any(p => p.OrderNum == orderNum))
+            {
+                return Error($"order_num is empty or already used: {orderNum}");
+            }
+
+            var user = FindUser(q) ?? NewUser(q);
+
+            var writeoff = int.TryParse(q["discount_points_writeoff"], out var points) ? points : 0;
+            if (writeoff > (user?.Points ?? 0))
+            {
+                return Error("Not enough points to write off");
+            }
+
+            var (positions, applied) = Reckon(q["cart"].ToString(), user);
+            var purchase = new Purchase
+            {
+                Id = purchases.Count + 1,
+                OrderNum = orderNum,
+                User = user,
+                Price = positions.Sum(p => p.NewPrice) - writeoff,
+                PointsDelta = user == null ? 0 : positions.Sum(p => p.Points) - writeoff,
+                Actions = applied
+            };
+            purchases.Add(purchase);
+            if (user != null)
+            {
+                user.Points += purchase.PointsDelta;
+                user.History.Add(new HistoryItem("purchase", purchase.PointsDelta, orderNum));
+                applied.ForEach(a => user.ActionUses[a.Id] = user.ActionUses.GetValueOrDefault(a.Id) + 1);
+            }
+
+            return Ok(new { Purchase = purchase });
+        });
+
+        Get("/api/v1/purchases/delete", q =>
+        {
+            if (purchases.FirstOrDefault(p => p.OrderNum == q["order_num"]) is not { } purchase)
+            {
+                return Error($"Purchase not found: {q["order_num"]}");
+            }
+
+            purchases.Remove(purchase);
+            if (purchase.User is { } user)
+            {
+                user.Points -= purchase.PointsDelta;
+                user.History.Add(new HistoryItem("purchase_deleted", -purchase.PointsDelta, purchase.OrderNum));
+                purchase.Actions.ForEach(a => user.ActionUses[a.Id]--);
+            }
+
+            return Ok(new { Purchase = purchase });
+        });
+
+        Get("/api/v2/marketing-actions/calc/light", q =>
+        {
+            var user = FindUser(q);
+            var (positions, applied) = Reckon(q["cart"].ToString(), user);
+            return Ok(new
+            {
+                Cart = new { Positions = positions, TotalPrice = positions.Sum(p => p.NewPrice), TotalPoints = positions.Sum(p => p.Points) },
+                MarketingActionsApplied = applied.Select(a => ActionView(a, user))
+            });
+        });
+
+        Get("/api/v2/promocodes/info", q => seed.Promocodes.FirstOrDefault(p => p.Number == q["number"]) is { } promocode
+            ? Ok(new { Promocodes = new[] { PromocodeView(promocode) } })
+            : Error($"Promocode not found: {q["number"]}"));
+
+        Get("/api/v2/promocodes/search", q =>
+        {
+            var phone = FindUser(q)?.Phone;
+            return Ok(new
+            {
+                Promocodes = seed.Promocodes
+                    .Where(p => (q["number"].Count == 0 || p.Number == q["number"]) && (p.UserPhone == null || p.UserPhone == phone))
+                    .Select(PromocodeView)
+            });
+        });
+
+        GetForUser("/api/v2/promocodes/list-for-user", (user, q) => Ok(new
+        {
+            Promocodes = seed.Promocodes
+                .Where(p => p.UserPhone == user.Phone && (q["number"].Count == 0 || p.Number == q["number"]))
+                .Select(PromocodeView)
+        }));
+
+        Get("/api/v2/partners/departments/list", _ => Ok(new { seed.Departments }));
+
+        Get("/api/v2/basket/categories/add", q => AddToBasket(categories, q, "parent_sku", false));
+
+        Get("/api/v2/basket/products/add", q => AddToBasket(products, q, "category_sku", false));
+
+        Get("/api/v2/basket/products/edit", q => AddToBasket(products, q, "category_sku", true));
+
         return app;
     }
 
@@ -166,7 +424,7 @@ public static class SailPlayServer
         public List<Tag> Tags { get; set; } = new();
         public List<Promocode> Promocodes { get; set; } = new();
         public List<MarketingAction> MarketingActions { get; set; } = new();
-        public Dictionary<string, JsonElement> Attributes { get; set; } = new();
+        public Dictionary<string, List<JsonElement>> Attributes { get; set; } = new();
     }
 
     private sealed record Tag(int Id, string Name, int? ParentId, bool IsCategory);
@@ -202,10 +460,12 @@ public static class SailPlayServer
     private sealed class Purchase
     {
         public int Id { get; init; }
-        public required string OrderNum { get; init; }
+        public string OrderNum { get; init; } = "";
+        [JsonIgnore]
         public User? User { get; set; }
         public decimal Price { get; init; }
         public int PointsDelta { get; init; }
-        public required List<MarketingAction> Actions { get; init; }
+        [JsonIgnore]
+        public List<MarketingAction> Actions { get; init; } = new();
     }
 }

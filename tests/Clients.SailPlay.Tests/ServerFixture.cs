@@ -1,5 +1,6 @@
 using Clients.SailPlay.Clients;
 using Clients.SailPlay.Models;
+using Clients.SailPlay.Params;
 using LazyCache;
 using LazyCache.Providers;
 using Microsoft.Extensions.Caching.Memory;
@@ -52,6 +53,27 @@ public sealed class Caller
     public InMemoryRequestItemProcessingService Monitoring { get; } = new();
     public LoginClient Login { get; }
     public SenderClient Sender => new(Login, Config, Logger, Cache, Monitoring);
+    public UserClient Users => new(Login, Config, Logger, Cache, Monitoring);
+    public PurchaseClient Purchases => new(Login, Config, Logger, Cache, Monitoring);
+    public PromocodeClient Promocodes => new(Login, Config, Logger, Cache, Monitoring);
+    public BasketClient Basket => new(Login, Config, Logger, Cache, Monitoring);
+
+    private static int _lastPhone;
+
+    /// <summary>
+    /// A phone that no other test uses
+    /// </summary>
+    public static string NewPhone() => $"7900{Interlocked.Increment(ref _lastPhone):D7}";
+
+    /// <summary>
+    /// Registers a new user by phone and answers the phone
+    /// </summary>
+    public string NewUser()
+    {
+        var phone = NewPhone();
+        Users.CreateUser(new Dictionary<UserIdParam, object> { [UserIdParam.UserPhone] = phone });
+        return phone;
+    }
 
     public int Sent(string path) => Monitoring.Items.Count(item => item.RequestPath.TrimEnd('/').EndsWith(path));
 }
