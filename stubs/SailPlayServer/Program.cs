@@ -36,6 +36,7 @@ public static class SailPlayServer
         var users = new List<User>();
         var lastUserId = 0;
         var purchases = new List<Purchase>();
+        var lastPurchaseId = 0;
         var categories = new Dictionary<string, BasketItem>();
         var products = new Dictionary<string, BasketItem>();
         var smsMessages = new Dictionary<string, List<string>>();
@@ -338,7 +339,7 @@ public static class SailPlayServer
             var (positions, applied) = Reckon(q["cart"].ToString(), user);
             var purchase = new Purchase
             {
-                Id = purchases.Count + 1,
+                Id = ++lastPurchaseId,
                 OrderNum = orderNum,
                 User = user,
                 Price = positions.Sum(p => p.NewPrice) - writeoff,
