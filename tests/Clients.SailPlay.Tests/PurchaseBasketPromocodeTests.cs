@@ -1,5 +1,6 @@
 using Clients.SailPlay.Params;
 using Xunit;
+using static Clients.SailPlay.Tests.Caller;
 
 namespace Clients.SailPlay.Tests;
 
@@ -7,8 +8,6 @@ namespace Clients.SailPlay.Tests;
 public class PurchaseBasketPromocodeTests(ServerFixture server)
 {
     private readonly Caller _caller = new(server.Config());
-
-    private static KeyValuePair<UserIdParam, object> Phone(string phone) => new(UserIdParam.UserPhone, phone);
 
     private static object Cart(params (string Sku, decimal Price)[] positions) =>
         positions.Select(position => new { sku = position.Sku, price = position.Price, quantity = 1 });
@@ -98,18 +97,18 @@ public class PurchaseBasketPromocodeTests(ServerFixture server)
     [Fact]
     public void SearchPromocode_FindsOnlyWhatTheUserMayUse()
     {
-        _caller.Users.CreateUser(new Dictionary<UserIdParam, object> { [UserIdParam.UserPhone] = UserClientTests.SeededPhone });
+        _caller.NewUser(SeededPhone);
 
-        Assert.Empty(_caller.Promocodes.SearchPromocode("BDAY500", new(UserIdParam.UserPhone, _caller.NewUser())).Data!.Promocodes!);
-        Assert.Single(_caller.Promocodes.SearchPromocode("BDAY500", new(UserIdParam.UserPhone, UserClientTests.SeededPhone)).Data!.Promocodes!);
+        Assert.Empty(_caller.Promocodes.SearchPromocode("BDAY500", Phone(_caller.NewUser())).Data!.Promocodes!);
+        Assert.Single(_caller.Promocodes.SearchPromocode("BDAY500", Phone(SeededPhone)).Data!.Promocodes!);
     }
 
     [Fact]
     public void GetPromocodesForUser_ListsTheUsersOwn()
     {
-        _caller.Users.CreateUser(new Dictionary<UserIdParam, object> { [UserIdParam.UserPhone] = UserClientTests.SeededPhone });
+        _caller.NewUser(SeededPhone);
 
-        var own = _caller.Promocodes.GetPromocodesForUser(new(UserIdParam.UserPhone, UserClientTests.SeededPhone), null);
+        var own = _caller.Promocodes.GetPromocodesForUser(Phone(SeededPhone), null);
 
         Assert.Equal(["BDAY500"], own.Data!.Promocodes!.Select(p => p.Number));
     }

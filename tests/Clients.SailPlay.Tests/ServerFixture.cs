@@ -66,11 +66,18 @@ public sealed class Caller
     public static string NewPhone() => $"7900{Interlocked.Increment(ref _lastPhone):D7}";
 
     /// <summary>
-    /// Registers a new user by phone and answers the phone
+    /// The user whose attributes and promocodes seed.json holds
     /// </summary>
-    public string NewUser()
+    public const string SeededPhone = "79990000001";
+
+    public static KeyValuePair<UserIdParam, object> Phone(string phone) => new(UserIdParam.UserPhone, phone);
+
+    /// <summary>
+    /// Registers a user by phone, a new one unless a phone is given, and answers the phone
+    /// </summary>
+    public string NewUser(string? phone = null)
     {
-        var phone = NewPhone();
+        phone ??= NewPhone();
         Users.CreateUser(new Dictionary<UserIdParam, object> { [UserIdParam.UserPhone] = phone });
         return phone;
     }

@@ -1,23 +1,19 @@
 using Clients.SailPlay.Enums;
 using Clients.SailPlay.Params;
 using Xunit;
+using static Clients.SailPlay.Tests.Caller;
 
 namespace Clients.SailPlay.Tests;
 
 [Collection(nameof(ServerFixture))]
 public class UserClientTests(ServerFixture server)
 {
-    /// <summary>The user whose attributes and promocodes seed.json holds</summary>
-    public const string SeededPhone = "79990000001";
-
     private readonly Caller _caller = new(server.Config());
-
-    private static KeyValuePair<UserIdParam, object> Phone(string phone) => new(UserIdParam.UserPhone, phone);
 
     [Fact]
     public void CreateUser_AnswersTheNewUser_TakenIdentifierIsRefused()
     {
-        var phone = Caller.NewPhone();
+        var phone = NewPhone();
         var ids = new Dictionary<UserIdParam, object> { [UserIdParam.UserPhone] = phone };
         var created = _caller.Users.CreateUser(ids, new Dictionary<CreateUserParam, object>
         {
@@ -40,7 +36,7 @@ public class UserClientTests(ServerFixture server)
     public void UpdateUser_InfoShowsTheNewNameAndPhone_UnknownUserIsRefused()
     {
         var phone = _caller.NewUser();
-        var newPhone = Caller.NewPhone();
+        var newPhone = NewPhone();
 
         var updated = _caller.Users.UpdateUser(Phone(phone), new Dictionary<UpdateUserParam, object>
         {
@@ -128,7 +124,7 @@ public class UserClientTests(ServerFixture server)
     [Fact]
     public void GetUserAttributes_AnswersTheUsersValues()
     {
-        _caller.Users.CreateUser(new Dictionary<UserIdParam, object> { [UserIdParam.UserPhone] = SeededPhone });
+        _caller.NewUser(SeededPhone);
 
         var attributes = _caller.Users.GetUserAttributes(Phone(SeededPhone)).Data!.Attributes!;
 
