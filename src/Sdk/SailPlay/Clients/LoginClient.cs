@@ -97,13 +97,11 @@ public class LoginClient : ILoginClient
         {
             if (!SailPlayConfig.IsValid())
             {
-                var restResponseError = new RestResponse<LoginResponceContent>
+                return new RestResponse<LoginResponceContent>
                 {
                     ErrorException = new AuthenticationException("Plugin is not configured"),
                     ErrorMessage = "Plugin is not configured"
                 };
-
-                return restResponseError;
             }
 
             LoginRequestBody loginRequestBody = new LoginRequestBody(

@@ -16,15 +16,13 @@ public static class ConfigurationExtension
             !config.StoreDepartmentId?.Equals("0") == true;
         var isValidDepartmentKey = !string.IsNullOrWhiteSpace(config.StoreDepartmentKey) &&
             !config.StoreDepartmentKey?.Equals("0") == true; 
-        var isValiPinCode =
+        var isValidPinCode =
             !string.IsNullOrWhiteSpace(config.PinCode) &&
             !config.PinCode?.Equals("0") == true;
 
-        var isValidConfig =
+        return
             isValidDepartmentId &&
             isValidDepartmentKey &&
-            isValiPinCode;
-
-        return isValidConfig;
+            isValidPinCode;
     }
 }
